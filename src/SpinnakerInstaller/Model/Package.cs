@@ -16,7 +16,7 @@ namespace SpinnakerInstaller.Model
         private RequestState requestedState;
         private List<Feature> featureList;
 
-        private string Name { get; set; }
+        public string Name { get; private set; }
         private string Descripton { get; set; }
         private Version Version { get; set; }
         private uint installedSize { get; set; }

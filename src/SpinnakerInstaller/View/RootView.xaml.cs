@@ -52,6 +52,10 @@ namespace SpinnakerInstaller.View
             featureBinding.Source = viewModel;
             dialogWelcome.WelcomeDialog_BodyText.SetBinding(System.Windows.Controls.TextBlock.TextProperty, featureBinding);
 
+            featureBinding = new Binding("DlgNewerDetectedEnabled");
+            featureBinding.Source = viewModel;
+            featureBinding.Converter = myconverter;
+            dlgNewerDetected.NewerDetectedDialogControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("DlgVersionDetectedText");
             featureBinding.Source = viewModel;
             dlgNewerDetected.dlgVersionDetectedTextBlock.SetBinding(System.Windows.Controls.TextBlock.TextProperty, featureBinding);
@@ -189,6 +193,7 @@ namespace SpinnakerInstaller.View
             // decides which one shows. Later children draw above earlier ones, so if two pages are
             // enabled at once, the one added last wins.
             mainCanvas.Children.Add(dialogWelcome);
+            mainCanvas.Children.Add(dlgNewerDetected);
             mainCanvas.Children.Add(dialogLicense);
             mainCanvas.Children.Add(dialogDeprecation);
             mainCanvas.Children.Add(dlgUserProfile);
