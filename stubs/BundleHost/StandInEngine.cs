@@ -144,7 +144,7 @@ namespace BundleHost
             {
                 this.Application.OnDetectPackageBegin(packageId);
                 XElement installed = this.InstalledPackage(packageId);
-                foreach (string featureId in this.FeaturesOf(packageId))
+                foreach (string featureId in this.FeaturesOf(packageId).Select(feature => (string)feature.Attribute("Feature")))
                 {
                     this.Application.OnDetectMsiFeature(packageId, featureId, IsInstalled(installed, featureId) ? FeatureState.Local : FeatureState.Absent);
                 }
@@ -175,7 +175,7 @@ namespace BundleHost
                 this.Application.OnPlanPackageBegin(packageId, ref requested);
 
                 List<string> localFeatures = new List<string>();
-                foreach (XElement feature in this.features.Where(feature => (string)feature.Attribute("Package") == packageId))
+                foreach (XElement feature in this.FeaturesOf(packageId))
                 {
                     string featureId = (string)feature.Attribute("Feature");
                     FeatureState featureState = action == LaunchAction.Uninstall ? FeatureState.Absent
@@ -260,10 +260,9 @@ namespace BundleHost
             return this.state.Elements("Package").FirstOrDefault(package => Id(package) == packageId);
         }
 
-        private IEnumerable<string> FeaturesOf(string packageId)
+        private IEnumerable<XElement> FeaturesOf(string packageId)
         {
-            return this.features.Where(feature => (string)feature.Attribute("Package") == packageId)
-                .Select(feature => (string)feature.Attribute("Feature"));
+            return this.features.Where(feature => (string)feature.Attribute("Package") == packageId);
         }
 
         private static bool IsInstalled(XElement installedPackage, string featureId)

@@ -66,9 +66,9 @@ namespace SpinnakerInstaller.ViewModel
         private string finishedTextBody;
 
         /// <summary>
-        /// Reads the bundle data that the engine puts beside this assembly (the application base), applies the developer
-        /// profile to a new feature tree and listens to the engine. Call it on the UI thread: the
-        /// UI ends by shutting down that thread's dispatcher.
+        /// Reads the bundle data that the engine puts beside this assembly (the application base),
+        /// applies the developer profile to a new feature tree and listens to the engine. Call it on
+        /// the UI thread: the UI ends by shutting down that thread's dispatcher.
         /// </summary>
         public InstallViewModel(BootstrapperApplicationModel model)
         {
