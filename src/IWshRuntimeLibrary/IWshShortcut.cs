@@ -7,9 +7,11 @@ namespace IWshRuntimeLibrary
 {
     /// <summary>
     /// Declares only FullName and TargetPath of the Windows Script Host shortcut COM interface. The
-    /// GUID and DispIds must match that interface's type library.
+    /// GUID and DispIds must match that interface's type library. Calls go through IDispatch by
+    /// DispId, so the members left out need no vtable slots.
     /// </summary>
     [Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("FullName")]
     [ComImport]
     public interface IWshShortcut

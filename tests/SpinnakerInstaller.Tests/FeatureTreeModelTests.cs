@@ -86,6 +86,19 @@ namespace SpinnakerInstaller.Tests
         }
 
         [Fact]
+        public void SetTree_RestoresAPartialSelectionSavedByGetTree()
+        {
+            FeatureTreeModel.SetUserProfileTreeSelection(true, this.root);
+            List<string> saved = this.Checked();
+
+            FeatureTreeModel.ClearTreeSelections(this.root);
+            FeatureTreeModel.SetTree(this.root, saved);
+
+            Assert.Equal(saved, this.Checked());
+            Assert.Null(this.Node(FeatureTreeModel.Feature_VisualStudio2015).IsChecked);
+        }
+
+        [Fact]
         public void SetTreeItem_ChecksTheNamedNodeAndKeepsTheOthers()
         {
             FeatureTreeModel.SetUserProfileTreeSelection(false, this.root);

@@ -196,7 +196,7 @@ namespace SpinnakerInstaller.Model
                 
                 // Only the top level, Documentation, Drivers and the Visual Studio heading go in
                 // the ignore list. Visual Studio 2015 and ThirdParty_2015 are not in it, so
-                // SetTree sets them from the list.
+                // SetTree checks them when they are listed.
                 featureIgnoreList = new List<string>();
                 featureIgnoreList.Add(Feature_TopLevel_Name);
 
@@ -430,13 +430,13 @@ namespace SpinnakerInstaller.Model
                 }
 
                 
-                // Ignored headings keep the state derived from their children. For any other
-                // parent, the value from the list is set after the children. If it differs, it is
-                // pushed down and overrides them. Example: if Visual Studio 2015 is not listed,
-                // its whole subtree ends unchecked even when its leaves were listed.
-                if (!featureIgnoreList.Contains( tree.FeatureName))
+                // Ignored headings, and parents that are not listed, keep the state derived from
+                // their children, so a partly checked parent (left out by GetTree) keeps its
+                // listed leaves. Any other listed parent is checked after its children, which
+                // checks its whole subtree.
+                if (!featureIgnoreList.Contains( tree.FeatureName) && featureNames.Contains(tree.FeatureName))
                 {
-                    tree.IsChecked = featureNames.Contains(tree.FeatureName);
+                    tree.IsChecked = true;
                 }
             }
         }
