@@ -17,9 +17,9 @@ namespace SpinnakerInstaller.Model
         private List<Feature> featureList;
 
         public string Name { get; private set; }
-        private string Descripton { get; set; }
+        private string Description { get; set; }
         private Version Version { get; set; }
-        private uint installedSize { get; set; }
+        private uint InstalledSize { get; set; }
 
         public string Id
         {
@@ -57,7 +57,7 @@ namespace SpinnakerInstaller.Model
         {
             this.id = element.Attribute("Package").Value;
             this.Name = element.Attribute("DisplayName").Value;
-            this.installedSize = Convert.ToUInt32(element.Attribute("InstalledSize").Value);
+            this.InstalledSize = Convert.ToUInt32(element.Attribute("InstalledSize").Value);
  
             // A package read from XML starts as absent, with no requested change.
             this.currentState = PackageState.Absent;
