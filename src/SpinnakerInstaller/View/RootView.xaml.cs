@@ -11,7 +11,7 @@ namespace SpinnakerInstaller.View
     public partial class RootView : Window
     {
         Binding featureBinding;
-        System.Windows.Controls.BooleanToVisibilityConverter myconverter;
+        System.Windows.Controls.BooleanToVisibilityConverter visibilityConverter;
         public RootView(InstallViewModel viewModel)
         {
             InitializeComponent();
@@ -35,7 +35,7 @@ namespace SpinnakerInstaller.View
             Dlg_finished dialogFinished = new Dlg_finished();
 
             // Visibility - bind to the enabled variables
-            myconverter = new System.Windows.Controls.BooleanToVisibilityConverter();
+            visibilityConverter = new System.Windows.Controls.BooleanToVisibilityConverter();
             // A Binding cannot be changed once a target has used it, so each property gets a new
             // instance assigned to this field. The converter does not carry over and must be set
             // again on every visibility binding. Text and value bindings deliberately have none.
@@ -43,7 +43,7 @@ namespace SpinnakerInstaller.View
             // The source is set explicitly, so each binding works whatever DataContext the page
             // inherits.
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogWelcome.WelcomeDialogControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("DlgWelcomeHeaderText");
             featureBinding.Source = viewModel;
@@ -54,7 +54,7 @@ namespace SpinnakerInstaller.View
 
             featureBinding = new Binding("DlgNewerDetectedEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dlgNewerDetected.NewerDetectedDialogControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("DlgVersionDetectedText");
             featureBinding.Source = viewModel;
@@ -62,7 +62,7 @@ namespace SpinnakerInstaller.View
 
             featureBinding = new Binding("DlgLicenseEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogLicense.LicenseDialogControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("DlgLicenseCheckBox");
             featureBinding.Source = viewModel;
@@ -72,11 +72,11 @@ namespace SpinnakerInstaller.View
 
             featureBinding = new Binding("DlgDeprecationEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogDeprecation.DeprecationDialogControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("DlgUserProfileEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dlgUserProfile.UserProfileDialogControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
 
             // Each radio button binds to its own property. Selecting one writes true to its
@@ -91,7 +91,7 @@ namespace SpinnakerInstaller.View
             //Feature Selection dialog
             featureBinding = new Binding("DlgFeatureSelectionEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogFeatureSelection.FeatureSelectionControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("FeatureTreeRoot");
             featureBinding.Source = viewModel;
@@ -100,7 +100,7 @@ namespace SpinnakerInstaller.View
             //Interface Selection dialog
             featureBinding = new Binding("DlgInterfaceSelectionEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogInterfaceSelection.InterfaceSelectionDialogControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("GigEInterfaceEnable");
             featureBinding.Source = viewModel;
@@ -109,7 +109,7 @@ namespace SpinnakerInstaller.View
             //Verify Ready dialog
             featureBinding = new Binding("DlgVerifyReadyEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogVerifyReady.VerifyReadyDialogControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("InstallPath");
             featureBinding.Source = viewModel;
@@ -124,7 +124,7 @@ namespace SpinnakerInstaller.View
             // Progress Dialog
             featureBinding = new Binding("DlgShowProgressEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogProgress.ProgressBarControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
 
             featureBinding = new Binding("Progress");
@@ -142,14 +142,14 @@ namespace SpinnakerInstaller.View
             //Finished dialog
             featureBinding = new Binding("DlgFinishedEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogFinished.FinishedDialogControl.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("FinishedTextHeader");
             featureBinding.Source = viewModel;
             dialogFinished.dlgFinished_HeaderText.SetBinding(System.Windows.Controls.TextBlock.TextProperty, featureBinding);
             featureBinding = new Binding("FinishedTextBodyEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             // The same text block gets both a visibility binding and a text binding. Setting
             // FinishedTextBodyEnabled to false hides the body even when FinishedTextBody has
             // content.
@@ -159,18 +159,18 @@ namespace SpinnakerInstaller.View
             dialogFinished.dlgFinished_BodyText.SetBinding(System.Windows.Controls.TextBlock.TextProperty, featureBinding);
             featureBinding = new Binding("ShowRebootText");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogFinished.dlgReboot_Text.SetBinding(System.Windows.Controls.TextBlock.VisibilityProperty, featureBinding);
             featureBinding = new Binding("DlgFinishedTempLinkEnabled");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogFinished.dlgTempLink.SetBinding(System.Windows.Controls.Border.VisibilityProperty, featureBinding);
             featureBinding = new Binding("OpenDocs");
             featureBinding.Source = viewModel;
             dialogFinished.OpenDocsCheckBox.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, featureBinding);
             featureBinding = new Binding("ShowDocsOption");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             // The checkbox's visibility and its checked state come from separate properties. A
             // hidden box can still hold true in OpenDocs.
             dialogFinished.OpenDocsCheckBox.SetBinding(System.Windows.Controls.Primitives.ToggleButton.VisibilityProperty, featureBinding);
@@ -179,7 +179,7 @@ namespace SpinnakerInstaller.View
             dialogFinished.LaunchAdapterConfigGUICheckBox.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, featureBinding);
             featureBinding = new Binding("ShowLaunchAdapterConfigGUIOption");
             featureBinding.Source = viewModel;
-            featureBinding.Converter = myconverter;
+            featureBinding.Converter = visibilityConverter;
             dialogFinished.LaunchAdapterConfigGUICheckBox.SetBinding(System.Windows.Controls.Primitives.ToggleButton.VisibilityProperty, featureBinding);
 
             // Miscellaneous bindings
