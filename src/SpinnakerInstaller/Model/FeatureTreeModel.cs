@@ -23,7 +23,7 @@ namespace SpinnakerInstaller.Model
 
         public const string Feature_VisualStudioHeading = "VisualStudioHeading";
 
-        // BootStrapperApplicationData.xml featureNames
+        // BootstrapperApplicationData.xml featureNames
         public const string Feature_VisualStudio2015 = "Visual Studio 2015";
 
         public const string Feature_Runtimes2015 = "Runtimes_v140";
